@@ -1,0 +1,6 @@
+namespace DevExpress.Xpo {
+	/// <summary>
+	/// Handler signature for events that take ResolveSessionEventArgs.
+	/// </summary>
+	public delegate void ResolveSessionEventHandler(object sender, ResolveSessionEventArgs e);
+}

@@ -1,0 +1,6 @@
+namespace DevExpress.Xpo {
+	/// <summary>
+	/// Raised with ServerExceptionThrownEventArgs.
+	/// </summary>
+	public delegate void ServerExceptionThrownEventHandler(object sender, ServerExceptionThrownEventArgs e);
+}

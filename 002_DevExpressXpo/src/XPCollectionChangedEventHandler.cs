@@ -1,0 +1,6 @@
+namespace DevExpress.Xpo {
+	/// <summary>
+	/// Raised with XPCollectionChangedEventArgs.
+	/// </summary>
+	public delegate void XPCollectionChangedEventHandler(object sender, XPCollectionChangedEventArgs e);
+}
