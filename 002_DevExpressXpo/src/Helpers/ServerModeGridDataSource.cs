@@ -8,6 +8,7 @@ using DevExpress.Data.Filtering;
 using DevExpress.Xpo.DB.Exceptions;
 using System.Collections.Generic;
 using DevExpress.Data.Filtering.Helpers;
+using DevExpress.Data;
 
 namespace DevExpress.Xpo.Helpers {
     public abstract class XpoServerModeGridCacheBase {

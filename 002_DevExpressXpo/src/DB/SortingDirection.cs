@@ -1,0 +1,6 @@
+namespace DevExpress.Xpo.DB {
+	public enum SortingDirection {
+		Ascending,
+		Descending,
+	}
+}

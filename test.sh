@@ -1,0 +1,22 @@
+#!/usr/bin/env bash
+# Builds BackEnd.sln and runs every test under Mono with a virtual display; the last line reads
+# "N passed, N failed".
+set -uo pipefail
+cd "$(dirname "$0")"
+dotnet build BackEnd.sln -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
+packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: *//')
+runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+log=$(mktemp)
+xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noappdomain 2>&1 | tee "$log"
+status=${PIPESTATUS[0]}
+summary=$(grep -E 'Total: [0-9]+' "$log" | tail -n 1)
+rm -f "$log"
+total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")
+failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$summary")
+skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$summary")
+if [ -z "$summary" ]; then
+	echo "0 passed, 1 failed"
+	exit 1
+fi
+echo "$((total - failed - skipped)) passed, $failed failed"
+[ "$status" -eq 0 ] && [ "$failed" -eq 0 ]
