@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace DevExpress.Data.Filtering {
 	public enum BinaryOperatorType { Equal, NotEqual, Greater, GreaterOrEqual, Less, LessOrEqual, Like, Plus, Minus, Multiply, Divide }
@@ -23,7 +24,7 @@ namespace DevExpress.Data.Filtering {
 	public abstract class CriteriaOperator {
 		public static CriteriaOperator Parse(string text) {
 			if(string.IsNullOrEmpty(text)) return null;
-			throw new NotImplementedException();
+			return new Helpers.CriteriaParser(text).Parse();
 		}
 		public static string ToString(CriteriaOperator op) {
 			return ReferenceEquals(op, null) ? null : op.ToString();
@@ -54,6 +55,14 @@ namespace DevExpress.Data.Filtering {
 			return new UnaryOperator(UnaryOperatorType.Not, IsNull());
 		}
 		public abstract override string ToString();
+		/// <summary>
+		/// An operand as it stands inside another operator: in parentheses unless it is a single term.
+		/// </summary>
+		internal static string Wrap(CriteriaOperator op) {
+			if(ReferenceEquals(op, null)) return "null";
+			bool compound = op is BinaryOperator || op is GroupOperator || op is UnaryOperator || op is InOperator;
+			return compound ? "(" + op.ToString() + ")" : op.ToString();
+		}
 		public override bool Equals(object obj) {
 			CriteriaOperator other = obj as CriteriaOperator;
 			return !ReferenceEquals(other, null) && other.GetType() == GetType() && other.ToString() == ToString();
@@ -73,14 +82,34 @@ namespace DevExpress.Data.Filtering {
 		public AggregateOperand this[CriteriaOperator condition] {
 			get { return new AggregateOperand(this, null, Aggregate.Exists, condition); }
 		}
-		public override string ToString() { throw new NotImplementedException(); }
+		public override string ToString() { return "[" + PropertyName + "]"; }
 	}
 
 	public class OperandValue : CriteriaOperator {
 		public object Value;
 		public OperandValue() { }
 		public OperandValue(object value) { Value = value; }
-		public override string ToString() { throw new NotImplementedException(); }
+		public override string ToString() { return ValueToString(Value); }
+		/// <summary>
+		/// Literals read back as the same type: 'text' with doubled quotes, 5, 5L, 5.5, 5.5m, True,
+		/// {guid}, #date#, null.
+		/// </summary>
+		public static string ValueToString(object value) {
+			if(value == null || value is DBNull) return "null";
+			if(value is string || value is char) return "'" + value.ToString().Replace("'", "''") + "'";
+			if(value is bool) return (bool)value ? "True" : "False";
+			if(value is Guid) return "{" + value.ToString() + "}";
+			if(value is DateTime) return "#" + ((DateTime)value).ToString("o", CultureInfo.InvariantCulture) + "#";
+			if(value is Enum) value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
+			if(value is long || value is ulong || value is uint) return Convert.ToString(value, CultureInfo.InvariantCulture) + "L";
+			if(value is decimal) return ((decimal)value).ToString(CultureInfo.InvariantCulture) + "m";
+			if(value is double || value is float) {
+				string text = Convert.ToDouble(value).ToString("R", CultureInfo.InvariantCulture);
+				return text.IndexOfAny(new[] { '.', 'E' }) >= 0 ? text : text + ".0";
+			}
+			if(value is IConvertible && Type.GetTypeCode(value.GetType()) != TypeCode.Object) return Convert.ToString(value, CultureInfo.InvariantCulture);
+			return "'" + Convert.ToString(value, CultureInfo.InvariantCulture).Replace("'", "''") + "'";
+		}
 	}
 
 	public class BinaryOperator : CriteriaOperator {
@@ -93,7 +122,24 @@ namespace DevExpress.Data.Filtering {
 			RightOperand = right;
 			OperatorType = type;
 		}
-		public override string ToString() { throw new NotImplementedException(); }
+		public override string ToString() {
+			return Wrap(LeftOperand) + " " + OperatorText(OperatorType) + " " + Wrap(RightOperand);
+		}
+		internal static string OperatorText(BinaryOperatorType type) {
+			switch(type) {
+				case BinaryOperatorType.Equal: return "=";
+				case BinaryOperatorType.NotEqual: return "<>";
+				case BinaryOperatorType.Greater: return ">";
+				case BinaryOperatorType.GreaterOrEqual: return ">=";
+				case BinaryOperatorType.Less: return "<";
+				case BinaryOperatorType.LessOrEqual: return "<=";
+				case BinaryOperatorType.Like: return "Like";
+				case BinaryOperatorType.Plus: return "+";
+				case BinaryOperatorType.Minus: return "-";
+				case BinaryOperatorType.Multiply: return "*";
+				default: return "/";
+			}
+		}
 	}
 
 	public class GroupOperator : CriteriaOperator {
@@ -103,7 +149,12 @@ namespace DevExpress.Data.Filtering {
 			OperatorType = type;
 			Operands.AddRange(operands);
 		}
-		public override string ToString() { throw new NotImplementedException(); }
+		public override string ToString() {
+			List<string> parts = new List<string>();
+			foreach(CriteriaOperator op in Operands)
+				parts.Add(op is GroupOperator ? Wrap(op) : ToString(op));
+			return string.Join(OperatorType == GroupOperatorType.And ? " And " : " Or ", parts.ToArray());
+		}
 	}
 
 	public class UnaryOperator : CriteriaOperator {
@@ -113,7 +164,9 @@ namespace DevExpress.Data.Filtering {
 			OperatorType = type;
 			Operand = operand;
 		}
-		public override string ToString() { throw new NotImplementedException(); }
+		public override string ToString() {
+			return OperatorType == UnaryOperatorType.Not ? "Not (" + ToString(Operand) + ")" : Wrap(Operand) + " Is Null";
+		}
 	}
 
 	public class InOperator : CriteriaOperator {
@@ -128,7 +181,12 @@ namespace DevExpress.Data.Filtering {
 			foreach(object value in values)
 				Operands.Add(value as CriteriaOperator ?? new OperandValue(value));
 		}
-		public override string ToString() { throw new NotImplementedException(); }
+		public override string ToString() {
+			List<string> parts = new List<string>();
+			foreach(CriteriaOperator op in Operands)
+				parts.Add(Wrap(op));
+			return Wrap(LeftOperand) + " In (" + string.Join(", ", parts.ToArray()) + ")";
+		}
 	}
 
 	/// <summary>
@@ -152,7 +210,14 @@ namespace DevExpress.Data.Filtering {
 		public AggregateOperand Sum(CriteriaOperator aggregatedExpression) {
 			return new AggregateOperand(CollectionProperty, aggregatedExpression, Aggregate.Sum, Condition);
 		}
-		public override string ToString() { throw new NotImplementedException(); }
+		/// <summary>
+		/// [Collection][condition].Sum(expression), or Sum(expression) at the top level.
+		/// </summary>
+		public override string ToString() {
+			string call = AggregateType.ToString() + "(" + (ReferenceEquals(AggregatedExpression, null) ? "" : AggregatedExpression.ToString()) + ")";
+			if(IsTopLevel) return call;
+			return CollectionProperty.ToString() + (ReferenceEquals(Condition, null) ? "" : "[" + Condition.ToString() + "]") + "." + call;
+		}
 	}
 
 	public interface IFilteredXtraBindingList : IBindingList {
