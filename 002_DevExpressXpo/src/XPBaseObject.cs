@@ -1,27 +1,54 @@
 namespace DevExpress.Xpo {
 	using System;
+	using System.Collections.Generic;
 	using System.ComponentModel;
+	using DevExpress.Xpo.Exceptions;
+	using DevExpress.Xpo.Helpers;
 	using DevExpress.Xpo.Metadata;
 	/// <summary>
-	/// A persistent object: it belongs to a session, which loads, saves and deletes it.
+	/// A persistent object: it belongs to a session, which loads, saves and deletes it. Members with
+	/// no CLR field behind them keep their values here.
 	/// </summary>
 	[NonPersistent]
-	public abstract class XPBaseObject : IXPSimpleObject, IEditableObject {
+	public abstract class XPBaseObject : IXPSimpleObject, IEditableObject, IXPCustomPropertyStore {
 		readonly Session session;
+		XPClassInfo classInfo;
+		readonly Dictionary<string, object> customPropertyValues = new Dictionary<string, object>();
+		/// <summary>
+		/// Set by a change, cleared when the object is loaded or saved.
+		/// </summary>
+		internal bool IsChanged;
 		protected XPBaseObject(Session session) {
 			this.session = session;
 		}
-		protected XPBaseObject(Session session, XPClassInfo classInfo) : this(session) { }
+		protected XPBaseObject(Session session, XPClassInfo classInfo) : this(session) {
+			this.classInfo = classInfo;
+		}
 		public Session Session { get { return session; } }
-		public XPClassInfo ClassInfo { get { throw new NotImplementedException(); } }
+		public XPClassInfo ClassInfo {
+			get {
+				if(classInfo == null) classInfo = session.GetClassInfo(this);
+				return classInfo;
+			}
+		}
 		public object GetMemberValue(string propertyName) {
-			throw new NotImplementedException();
+			XPMemberInfo member = ClassInfo.GetMember(propertyName);
+			if(member == null) throw new PropertyMissingException(ClassInfo.FullName, propertyName);
+			return member.GetValue(this);
+		}
+		object IXPCustomPropertyStore.GetCustomPropertyValue(XPMemberInfo property) {
+			object value;
+			customPropertyValues.TryGetValue(property.Name, out value);
+			return value;
+		}
+		internal void SetCustomPropertyValue(XPMemberInfo property, object value) {
+			customPropertyValues[property.Name] = value;
 		}
 		protected void OnChanged() {
-			throw new NotImplementedException();
+			IsChanged = true;
 		}
 		protected void OnChanged(string propertyName, object oldValue, object newValue) {
-			throw new NotImplementedException();
+			IsChanged = true;
 		}
 		/// <summary>
 		/// An assignment of a value equal to the current one changes nothing.
@@ -30,19 +57,20 @@ namespace DevExpress.Xpo {
 			return object.Equals(oldValue, newValue);
 		}
 		public void Save() {
-			throw new NotImplementedException();
+			session.Save(this);
 		}
 		public void Delete() {
-			throw new NotImplementedException();
+			session.Delete(this);
 		}
 		void IEditableObject.BeginEdit() {
-			throw new NotImplementedException();
 		}
+		/// <summary>
+		/// Ends an edit by saving a new or changed object.
+		/// </summary>
 		void IEditableObject.EndEdit() {
-			throw new NotImplementedException();
+			if(IsChanged || session.IsNewObject(this)) Save();
 		}
 		void IEditableObject.CancelEdit() {
-			throw new NotImplementedException();
 		}
 		public static FieldsClass Fields { get { return new FieldsClass(); } }
 		/// <summary>
