@@ -16,6 +16,7 @@ namespace DevExpress.Xpo {
 	/// </summary>
 	public class Session : Component, IPersistentValueExtractor {
 		static Session defaultSession;
+		static readonly object defaultSessionLock = new object();
 		static readonly Random gcRecordValues = new Random();
 		protected XPDictionary dict;
 		readonly IDataLayer dataLayer;
@@ -32,7 +33,7 @@ namespace DevExpress.Xpo {
 		/// </summary>
 		public static Session DefaultSession {
 			get {
-				lock(gcRecordValues) {
+				lock(defaultSessionLock) {
 					if(defaultSession == null) defaultSession = new DefaultSession(null);
 					return defaultSession;
 				}
