@@ -4,5 +4,9 @@ namespace DevExpress.Xpo {
 	/// The arguments of ObjectChangeEventHandler.
 	/// </summary>
 	public class ObjectChangeEventArgs : EventArgs {
+		public readonly ObjectChangeReason Reason;
+		public ObjectChangeEventArgs(ObjectChangeReason reason) {
+			this.Reason = reason;
+		}
 	}
 }

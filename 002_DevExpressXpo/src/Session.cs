@@ -82,7 +82,7 @@ namespace DevExpress.Xpo {
 				object theObject = Cache.GetLoadedObjectByKey(classInfo, id);
 				if(theObject == null || force) {
 					if(theObject == null) {
-						theObject = Activator.CreateInstance(classInfo.ClassType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { this }, null);
+						theObject = CreateObject(classInfo);
 						classInfo.KeyProperty.SetValue(theObject, id);
 						// Cached before its references load, so a reference back to it finds it.
 						Cache.loadedObjects.Add(theObject, id);
@@ -94,6 +94,12 @@ namespace DevExpress.Xpo {
 				result.Add(theObject);
 			}
 			return result;
+		}
+		/// <summary>
+		/// A new object of the class in this session, made through its (Session) constructor.
+		/// </summary>
+		internal object CreateObject(XPClassInfo classInfo) {
+			return Activator.CreateInstance(classInfo.ClassType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { this }, null);
 		}
 		public ICollection[] GetObjects(params ObjectsQuery[] queries) {
 			ICollection[] result = new ICollection[queries.Length];
@@ -165,7 +171,7 @@ namespace DevExpress.Xpo {
 		}
 		/// <summary>
 		/// Under deferred deletion the row is marked through GCRecord and kept; otherwise it is
-		/// removed, and the object leaves the cache.
+		/// removed, and the object leaves the cache. Then the session's collections are told.
 		/// </summary>
 		public void Delete(object theObject) {
 			XPClassInfo classInfo = GetClassInfo(theObject);
@@ -174,13 +180,16 @@ namespace DevExpress.Xpo {
 			if(gcRecord != null) {
 				lock(gcRecordValues) gcRecord.SetValue(theObject, gcRecordValues.Next(1, int.MaxValue));
 				if(stored) Save(theObject);
-				return;
+			} else {
+				if(stored) {
+					UpdateSchema(classInfo);
+					Layer.ModifyData(StatementGenerator.Delete(classInfo, this, new BinaryOperator(classInfo.KeyProperty.Name, classInfo.GetId(theObject))));
+				}
+				Cache.loadedObjects.Remove(theObject);
 			}
-			if(stored) {
-				UpdateSchema(classInfo);
-				Layer.ModifyData(StatementGenerator.Delete(classInfo, this, new BinaryOperator(classInfo.KeyProperty.Name, classInfo.GetId(theObject))));
-			}
-			Cache.loadedObjects.Remove(theObject);
+			ObjectChangeEventArgs args = new ObjectChangeEventArgs(ObjectChangeReason.Delete);
+			foreach(IObjectChange collection in Cache.collections.ToArray())
+				collection.OnObjectChanged(theObject, args);
 		}
 		/// <summary>
 		/// Removes the rows marked deleted of every persistent class the dictionary holds.

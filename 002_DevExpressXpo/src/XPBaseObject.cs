@@ -14,6 +14,7 @@ namespace DevExpress.Xpo {
 		readonly Session session;
 		XPClassInfo classInfo;
 		readonly Dictionary<string, object> customPropertyValues = new Dictionary<string, object>();
+		readonly Dictionary<string, XPCollection> collections = new Dictionary<string, XPCollection>();
 		/// <summary>
 		/// Set by a change, cleared when the object is loaded or saved.
 		/// </summary>
@@ -35,6 +36,17 @@ namespace DevExpress.Xpo {
 			XPMemberInfo member = ClassInfo.GetMember(propertyName);
 			if(member == null) throw new PropertyMissingException(ClassInfo.FullName, propertyName);
 			return member.GetValue(this);
+		}
+		/// <summary>
+		/// The objects whose reference of the same association points here, made once and kept.
+		/// </summary>
+		protected XPCollection GetCollection(string propertyName) {
+			XPCollection result;
+			if(!collections.TryGetValue(propertyName, out result)) {
+				result = new XPCollection(this, ClassInfo.GetAssociationReference(propertyName));
+				collections.Add(propertyName, result);
+			}
+			return result;
 		}
 		object IXPCustomPropertyStore.GetCustomPropertyValue(XPMemberInfo property) {
 			object value;

@@ -3,6 +3,7 @@ namespace DevExpress.Xpo.Metadata {
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Reflection;
+	using DevExpress.Xpo.Exceptions;
 	using DevExpress.Xpo.Metadata.Helpers;
 	/// <summary>
 	/// The metadata of one class. A persistent class is stored in a table named after it, which
@@ -15,6 +16,7 @@ namespace DevExpress.Xpo.Metadata {
 		List<XPMemberInfo> persistentProperties;
 		readonly Dictionary<string, XPMemberInfo> otherMembers = new Dictionary<string, XPMemberInfo>();
 		XPMemberInfo keyProperty;
+		readonly Dictionary<string, XPMemberInfo> associationReferences = new Dictionary<string, XPMemberInfo>();
 		public XPClassInfo(XPDictionary dictionary, Type classType) {
 			this.dictionary = dictionary;
 			this.classType = classType;
@@ -112,6 +114,44 @@ namespace DevExpress.Xpo.Metadata {
 					if(found.Length > 0) result = new XPMemberInfo(this, found[0]);
 				}
 				otherMembers[memberName] = result;
+				return result;
+			}
+		}
+		/// <summary>
+		/// The public collection properties marked [Association].
+		/// </summary>
+		public IEnumerable<PropertyInfo> AssociationCollections {
+			get {
+				foreach(PropertyInfo property in classType.GetProperties(BindingFlags.Instance | BindingFlags.Public))
+					if(typeof(XPBaseCollection).IsAssignableFrom(property.PropertyType) && property.IsDefined(typeof(AssociationAttribute), true))
+						yield return property;
+			}
+		}
+		/// <summary>
+		/// The other end of an association collection property: the reference member, on a persistent
+		/// class of this class's assembly, that has the same association name and points here.
+		/// </summary>
+		public XPMemberInfo GetAssociationReference(string collectionName) {
+			lock(associationReferences) {
+				XPMemberInfo result;
+				if(associationReferences.TryGetValue(collectionName, out result)) return result;
+				XPMemberInfo collection = GetMember(collectionName);
+				AssociationAttribute association = collection == null ? null : (AssociationAttribute)collection.GetAttributeInfo(typeof(AssociationAttribute));
+				if(association == null) throw new PropertyMissingException(FullName, collectionName);
+				foreach(Type type in classType.Assembly.GetTypes()) {
+					if(result != null || !IsPersistentClass(type)) continue;
+					foreach(MemberInfo member in type.GetMembers(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
+						AssociationAttribute other = (AssociationAttribute)Attribute.GetCustomAttribute(member, typeof(AssociationAttribute), true);
+						if(other == null || other.Name != association.Name) continue;
+						XPMemberInfo reference = dictionary.GetClassInfo(type).GetMember(member.Name);
+						if(reference.ReferenceType != null && reference.ReferenceType.ClassType.IsAssignableFrom(classType)) {
+							result = reference;
+							break;
+						}
+					}
+				}
+				if(result == null) throw new PropertyMissingException(FullName, collectionName);
+				associationReferences.Add(collectionName, result);
 				return result;
 			}
 		}
