@@ -1,10 +1,46 @@
 using System;
+using DataStore;
 using DevExpress.Xpo;
+using DevExpress.Xpo.DB;
+using DevExpress.Xpo.Exceptions;
 using DevExpress.Xpo.Helpers;
+using DevExpress.Xpo.Metadata;
 using Xunit;
 
 namespace Tests {
 	public class XPWeakReferenceTests {
+		[Fact]
+		public void AWeakReferenceSavedAndReadBackInANewSessionGivesItsTarget() {
+			MemoryStore store = new MemoryStore(AutoCreateOption.DatabaseAndSchema);
+			Session session = new Session(new SimpleDataLayer(store));
+			Item target = new Item(session) { Name = "target" };
+			target.Save();
+			XPWeakReference reference = new XPWeakReference(session, target);
+			reference.Save();
+			Assert.Same(session.GetObjectType(target), reference.GetMemberValue("TargetType"));
+
+			Session other = new Session(new SimpleDataLayer(store));
+			XPWeakReference loaded = (XPWeakReference)other.GetObjectByKey(other.GetClassInfo(typeof(XPWeakReference)), reference.Oid);
+			Assert.True(loaded.IsAlive);
+			Assert.Same(other.GetObjectByKey(other.GetClassInfo(typeof(Item)), target.Oid), loaded.Target);
+			Assert.Throws<ArgumentException>(() => loaded.Target = new Item(other));
+		}
+
+		[Fact]
+		public void TheTypesManagerFindsRecordsThatAnotherSessionSavedAndRefusesUnknownIds() {
+			MemoryStore store = new MemoryStore(AutoCreateOption.DatabaseAndSchema);
+			Session session = new Session(new SimpleDataLayer(store));
+			XPObjectType saved = session.GetObjectType(new Item(session));
+			Assert.False(session.IsNewObject(saved));
+
+			Session other = new Session(new SimpleDataLayer(store));
+			XPObjectTypesManager manager = new XPObjectTypesManager(other);
+			XPClassInfo itemClass = other.GetClassInfo(typeof(Item));
+			Assert.Equal(saved.Oid, ((XPObjectType)manager.AllTypes[itemClass]).Oid);
+			Assert.Same(itemClass, manager.GetObjectType(saved.Oid).TypeClassInfo);
+			Assert.Throws<TypeNotFoundException>(() => manager.GetObjectType(saved.Oid + 100));
+		}
+
 		[Fact]
 		public void KeysRoundTripThroughTheirText() {
 			Guid guid = Guid.NewGuid();

@@ -1,6 +1,7 @@
 namespace DevExpress.Xpo {
 	using System;
 	using System.Collections;
+	using System.Collections.Generic;
 	using System.ComponentModel;
 	using System.Globalization;
 	using System.Reflection;
@@ -21,6 +22,7 @@ namespace DevExpress.Xpo {
 		protected XPDictionary dict;
 		readonly IDataLayer dataLayer;
 		SessionCache cache;
+		XPObjectTypesManager objectTypes;
 		/// <summary>
 		/// A session over XpoDefault.DataLayer.
 		/// </summary>
@@ -76,8 +78,8 @@ namespace DevExpress.Xpo {
 		/// </summary>
 		public ICollection GetObjects(XPClassInfo classInfo, CriteriaOperator criteria, SortingCollection sorting, int topSelectedRecords, bool selectDeleted, bool force) {
 			ArrayList result = new ArrayList();
-			IList members = (IList)classInfo.PersistentProperties;
-			foreach(object[] row in SelectData(classInfo, StatementGenerator.GetMemberOperands(classInfo), criteria, selectDeleted, topSelectedRecords, sorting)) {
+			List<XPMemberInfo> members = StatementGenerator.GetLoadedMembers(classInfo);
+			foreach(object[] row in SelectData(classInfo, StatementGenerator.GetOperands(members), criteria, selectDeleted, topSelectedRecords, sorting)) {
 				object id = FromStoreValue(classInfo.KeyProperty, row[0]);
 				object theObject = Cache.GetLoadedObjectByKey(classInfo, id);
 				if(theObject == null || force) {
@@ -87,8 +89,12 @@ namespace DevExpress.Xpo {
 						// Cached before its references load, so a reference back to it finds it.
 						Cache.loadedObjects.Add(theObject, id);
 					}
-					for(int i = 1; i < members.Count; i++)
-						((XPMemberInfo)members[i]).SetValue(theObject, FromStoreValue((XPMemberInfo)members[i], row[i]));
+					for(int i = 1; i < members.Count; i++) {
+						if(members[i].IsDelayed) XPDelayedProperty.Init(this, theObject, members[i], FromStoreValue(members[i].ReferenceType.KeyProperty, row[i]));
+						else members[i].SetValue(theObject, FromStoreValue(members[i], row[i]));
+					}
+					foreach(XPMemberInfo member in classInfo.PersistentProperties)
+						if(member.IsDelayed && member.ReferenceType == null) XPDelayedProperty.Init(this, theObject, member, null);
 					SetUnchanged(theObject);
 				}
 				result.Add(theObject);
@@ -152,7 +158,7 @@ namespace DevExpress.Xpo {
 			XPClassInfo classInfo = GetClassInfo(theObject);
 			UpdateSchema(classInfo);
 			foreach(XPMemberInfo member in classInfo.PersistentProperties) {
-				object target = member.ReferenceType == null ? null : member.GetValue(theObject);
+				object target = member.ReferenceType == null || XPDelayedProperty.IsUnloaded(theObject, member) ? null : member.GetValue(theObject);
 				if(target != null && IsNewObject(target)) Save(target);
 			}
 			if(IsNewObject(theObject)) {
@@ -217,14 +223,46 @@ namespace DevExpress.Xpo {
 		public object GetKeyValue(object theObject) {
 			return GetClassInfo(theObject).GetId(theObject);
 		}
+		/// <summary>
+		/// The stored record of the object's class, through the session's one types manager.
+		/// </summary>
 		public XPObjectType GetObjectType(object theObject) {
-			throw new NotImplementedException();
+			if(objectTypes == null) objectTypes = new XPObjectTypesManager(this);
+			return objectTypes.GetObjectType(GetClassInfo(theObject));
 		}
+		/// <summary>
+		/// One member of many objects of a class, one query per IN chunk: each object to its value.
+		/// </summary>
 		public IDictionary LoadDelayedProperties(IList objects, XPMemberInfo property) {
-			throw new NotImplementedException();
+			Hashtable result = new Hashtable();
+			if(objects.Count == 0) return result;
+			XPClassInfo classInfo = GetClassInfo(objects[0]);
+			XPMemberInfo key = classInfo.KeyProperty;
+			CriteriaOperatorCollection operands = StatementGenerator.GetOperands(new XPMemberInfo[] { key, property });
+			Dictionary<object, object> byKey = new Dictionary<object, object>();
+			foreach(object theObject in objects) byKey[GetKeyValue(theObject)] = theObject;
+			List<object> keys = new List<object>(byKey.Keys);
+			for(int i = 0; i < keys.Count; ) {
+				int size = XpoDefault.GetTerminalInSize(keys.Count - i);
+				foreach(object[] row in SelectData(classInfo, operands, new InOperator(key.Name, keys.GetRange(i, size)), true, 0, null))
+					result[byKey[FromStoreValue(key, row[0])]] = FromStoreValue(property, row[1]);
+				i += size;
+			}
+			return result;
 		}
+		/// <summary>
+		/// The values of the member paths for one object, in path order.
+		/// </summary>
 		public object[] LoadDelayedProperties(object theObject, MemberPathCollection props) {
-			throw new NotImplementedException();
+			XPClassInfo classInfo = GetClassInfo(theObject);
+			CriteriaOperatorCollection operands = new CriteriaOperatorCollection();
+			foreach(MemberInfoCollection path in props)
+				operands.Add(new OperandProperty(String.Join(".", path.ConvertAll(member => member.Name))));
+			object[] result = new object[props.Count];
+			foreach(object[] row in SelectData(classInfo, operands, new BinaryOperator(classInfo.KeyProperty.Name, GetKeyValue(theObject)), true, 1, null))
+				for(int i = 0; i < result.Length; i++)
+					result[i] = FromStoreValue(props[i][props[i].Count - 1], row[i]);
+			return result;
 		}
 		public IList SelectData(XPClassInfo classInfo, CriteriaOperatorCollection properties, CriteriaOperator criteria, bool selectDeleted, int topSelectedRecords, SortingCollection sorting) {
 			return SelectData(classInfo, properties, criteria, null, null, selectDeleted, topSelectedRecords, sorting);

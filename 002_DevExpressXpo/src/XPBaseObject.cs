@@ -10,7 +10,7 @@ namespace DevExpress.Xpo {
 	/// no CLR field behind them keep their values here.
 	/// </summary>
 	[NonPersistent]
-	public abstract class XPBaseObject : IXPSimpleObject, IEditableObject, IXPCustomPropertyStore {
+	public abstract class XPBaseObject : IXPSimpleObject, IEditableObject, IXPCustomPropertyStore, IXPChangeableObject {
 		readonly Session session;
 		XPClassInfo classInfo;
 		readonly Dictionary<string, object> customPropertyValues = new Dictionary<string, object>();
@@ -48,10 +48,17 @@ namespace DevExpress.Xpo {
 			}
 			return result;
 		}
+		/// <summary>
+		/// A delayed member gets its value container here on first request.
+		/// </summary>
 		object IXPCustomPropertyStore.GetCustomPropertyValue(XPMemberInfo property) {
 			object value;
-			customPropertyValues.TryGetValue(property.Name, out value);
+			if(!customPropertyValues.TryGetValue(property.Name, out value) && property.IsDelayed)
+				customPropertyValues[property.Name] = value = new XPDelayedProperty(session, this, property);
 			return value;
+		}
+		void IXPChangeableObject.FireChangedByCustomPropertyStore(XPMemberInfo property, object oldValue, object newValue) {
+			OnChanged(property.Name, oldValue, newValue);
 		}
 		internal void SetCustomPropertyValue(XPMemberInfo property, object value) {
 			customPropertyValues[property.Name] = value;

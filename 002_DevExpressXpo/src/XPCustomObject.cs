@@ -68,6 +68,12 @@ namespace DevExpress.Xpo {
 			container.isLoaded = false;
 			container.session = session;
 		}
+		/// <summary>
+		/// A delayed member whose value has not been read from the store.
+		/// </summary>
+		internal static bool IsUnloaded(object theObject, XPMemberInfo mi) {
+			return mi.IsDelayed && !GetDelayedPropertyContainer(theObject, mi).IsLoaded;
+		}
 		internal object InternalValue {
 			get { return _value; }
 			set { isLoaded = false; _value = value; }

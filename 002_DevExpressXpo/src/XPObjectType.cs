@@ -1,5 +1,6 @@
 namespace DevExpress.Xpo {
 	using System;
+	using System.Reflection;
 	using DevExpress.Xpo.Metadata;
 	/// <summary>
 	/// The stored record of a persistent class, by assembly and type name.
@@ -15,12 +16,27 @@ namespace DevExpress.Xpo {
 			this.TypeName = typeName;
 		}
 		/// <summary>
-		/// The metadata of the class the record names.
+		/// The class the record names, among the assemblies loaded in the AppDomain; null when none is.
 		/// </summary>
-		public XPClassInfo TypeClassInfo { get { throw new NotImplementedException(); } }
+		Type FindType() {
+			foreach(Assembly assembly in AppDomain.CurrentDomain.GetAssemblies()) {
+				Type type = assembly.GetName().Name == AssemblyName ? assembly.GetType(TypeName) : null;
+				if(type != null) return type;
+			}
+			return null;
+		}
+		/// <summary>
+		/// The metadata of the class the record names, from the session's dictionary.
+		/// </summary>
+		public XPClassInfo TypeClassInfo {
+			get {
+				Type type = FindType();
+				return type == null ? null : Session.GetClassInfo(type);
+			}
+		}
 		/// <summary>
 		/// Whether the class the record names can be loaded.
 		/// </summary>
-		public bool IsValidType { get { throw new NotImplementedException(); } }
+		public bool IsValidType { get { return FindType() != null; } }
 	}
 }

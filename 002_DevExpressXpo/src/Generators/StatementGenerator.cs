@@ -135,11 +135,18 @@ namespace DevExpress.Xpo.Generators {
 			return statement;
 		}
 		/// <summary>
-		/// The operands that load every persistent member, in PersistentProperties order.
+		/// The members a row loads, in PersistentProperties order: all but the delayed ones that are
+		/// not references (a delayed reference loads its key).
 		/// </summary>
-		public static CriteriaOperatorCollection GetMemberOperands(XPClassInfo classInfo) {
-			CriteriaOperatorCollection result = new CriteriaOperatorCollection();
+		public static List<XPMemberInfo> GetLoadedMembers(XPClassInfo classInfo) {
+			List<XPMemberInfo> result = new List<XPMemberInfo>();
 			foreach(XPMemberInfo member in classInfo.PersistentProperties)
+				if(!member.IsDelayed || member.ReferenceType != null) result.Add(member);
+			return result;
+		}
+		public static CriteriaOperatorCollection GetOperands(IEnumerable<XPMemberInfo> members) {
+			CriteriaOperatorCollection result = new CriteriaOperatorCollection();
+			foreach(XPMemberInfo member in members)
 				result.Add(new OperandProperty(member.Name));
 			return result;
 		}
@@ -167,10 +174,13 @@ namespace DevExpress.Xpo.Generators {
 			}
 			return statement;
 		}
+		/// <summary>
+		/// Every member but the key and the delayed ones not read since the object loaded.
+		/// </summary>
 		public static UpdateStatement Update(XPClassInfo classInfo, IPersistentValueExtractor extractor, object theObject) {
 			UpdateStatement statement = Modification<UpdateStatement>(classInfo);
 			foreach(XPMemberInfo member in classInfo.PersistentProperties) {
-				if(member.IsKey) continue;
+				if(member.IsKey || XPDelayedProperty.IsUnloaded(theObject, member)) continue;
 				statement.Operands.Add(new QueryOperand(member.MappingField, Alias));
 				statement.Parameters.Add(ToStoreValue(extractor, member.GetValue(theObject)));
 			}
