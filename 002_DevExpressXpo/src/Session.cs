@@ -241,13 +241,9 @@ namespace DevExpress.Xpo {
 			CriteriaOperatorCollection operands = StatementGenerator.GetOperands(new XPMemberInfo[] { key, property });
 			Dictionary<object, object> byKey = new Dictionary<object, object>();
 			foreach(object theObject in objects) byKey[GetKeyValue(theObject)] = theObject;
-			List<object> keys = new List<object>(byKey.Keys);
-			for(int i = 0; i < keys.Count; ) {
-				int size = XpoDefault.GetTerminalInSize(keys.Count - i);
-				foreach(object[] row in SelectData(classInfo, operands, new InOperator(key.Name, keys.GetRange(i, size)), true, 0, null))
+			foreach(ICollection chunk in GetRangeHelper.GetInChunks(new ArrayList(byKey.Keys)))
+				foreach(object[] row in SelectData(classInfo, operands, new InOperator(key.Name, chunk), true, 0, null))
 					result[byKey[FromStoreValue(key, row[0])]] = FromStoreValue(property, row[1]);
-				i += size;
-			}
 			return result;
 		}
 		/// <summary>

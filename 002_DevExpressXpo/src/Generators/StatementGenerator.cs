@@ -67,9 +67,6 @@ namespace DevExpress.Xpo.Generators {
 				default: return value;
 			}
 		}
-		static bool IsPersistent(XPMemberInfo member) {
-			return ((ICollection<XPMemberInfo>)member.Owner.PersistentProperties).Contains(member);
-		}
 		/// <summary>
 		/// The column a property path reads: a member of the class, or a reference's key ("Ref!" or
 		/// "Ref.Oid"), which stands in the reference's own column.
@@ -77,7 +74,7 @@ namespace DevExpress.Xpo.Generators {
 		static string GetColumn(XPClassInfo classInfo, string path) {
 			string[] parts = path.TrimEnd('!').Split('.');
 			XPMemberInfo member = classInfo.GetMember(parts[0]);
-			if(member == null || !IsPersistent(member)) throw new PropertyMissingException(classInfo.FullName, path);
+			if(member == null || !member.IsPersistent) throw new PropertyMissingException(classInfo.FullName, path);
 			if(parts.Length == 1 || (parts.Length == 2 && member.ReferenceType != null && member.ReferenceType.KeyProperty.Name == parts[1]))
 				return member.MappingField;
 			throw new NotSupportedException("The store reads no members of referenced objects: " + path);
@@ -86,34 +83,44 @@ namespace DevExpress.Xpo.Generators {
 		/// Criteria over the class's members as criteria over its table's columns.
 		/// </summary>
 		public static CriteriaOperator Translate(XPClassInfo classInfo, IPersistentValueExtractor extractor, CriteriaOperator op) {
-			if(ReferenceEquals(op, null)) return null;
-			if(op is OperandProperty) return new QueryOperand(GetColumn(classInfo, ((OperandProperty)op).PropertyName), Alias);
-			if(op is OperandValue) return new OperandValue(ToStoreValue(extractor, ((OperandValue)op).Value));
-			if(op is BinaryOperator) {
-				BinaryOperator binary = (BinaryOperator)op;
-				return new BinaryOperator(Translate(classInfo, extractor, binary.LeftOperand), Translate(classInfo, extractor, binary.RightOperand), binary.OperatorType);
-			}
-			if(op is GroupOperator) {
-				GroupOperator group = (GroupOperator)op;
-				return new GroupOperator(group.OperatorType, Translate(classInfo, extractor, group.Operands).ToArray());
-			}
-			if(op is UnaryOperator) {
-				UnaryOperator unary = (UnaryOperator)op;
-				return new UnaryOperator(unary.OperatorType, Translate(classInfo, extractor, unary.Operand));
-			}
-			if(op is InOperator) {
-				InOperator inOperator = (InOperator)op;
-				return new InOperator(Translate(classInfo, extractor, inOperator.LeftOperand), Translate(classInfo, extractor, inOperator.Operands));
-			}
-			AggregateOperand aggregate = (AggregateOperand)op;
-			if(!aggregate.IsTopLevel) throw new NotSupportedException("The store aggregates no collections: " + aggregate);
-			return new AggregateOperand(null, Translate(classInfo, extractor, aggregate.AggregatedExpression), aggregate.AggregateType, null);
+			return Rewrite(op, leaf => {
+				if(leaf is OperandProperty) return new QueryOperand(GetColumn(classInfo, ((OperandProperty)leaf).PropertyName), Alias);
+				if(leaf is OperandValue) return new OperandValue(ToStoreValue(extractor, ((OperandValue)leaf).Value));
+				throw new NotSupportedException("The store aggregates no collections: " + leaf);
+			});
 		}
 		static CriteriaOperatorCollection Translate(XPClassInfo classInfo, IPersistentValueExtractor extractor, IEnumerable<CriteriaOperator> operands) {
 			CriteriaOperatorCollection result = new CriteriaOperatorCollection();
 			if(operands != null)
 				foreach(CriteriaOperator operand in operands) result.Add(Translate(classInfo, extractor, operand));
 			return result;
+		}
+		/// <summary>
+		/// A copy of the criteria whose leaves (properties, values and aggregates over a collection)
+		/// are replaced by what leaf gives for them.
+		/// </summary>
+		public static CriteriaOperator Rewrite(CriteriaOperator op, Func<CriteriaOperator, CriteriaOperator> leaf) {
+			if(ReferenceEquals(op, null)) return null;
+			if(op is BinaryOperator) {
+				BinaryOperator binary = (BinaryOperator)op;
+				return new BinaryOperator(Rewrite(binary.LeftOperand, leaf), Rewrite(binary.RightOperand, leaf), binary.OperatorType);
+			}
+			if(op is GroupOperator) {
+				GroupOperator group = (GroupOperator)op;
+				return new GroupOperator(group.OperatorType, group.Operands.ConvertAll(operand => Rewrite(operand, leaf)).ToArray());
+			}
+			if(op is UnaryOperator) {
+				UnaryOperator unary = (UnaryOperator)op;
+				return new UnaryOperator(unary.OperatorType, Rewrite(unary.Operand, leaf));
+			}
+			if(op is InOperator) {
+				InOperator inOperator = (InOperator)op;
+				return new InOperator(Rewrite(inOperator.LeftOperand, leaf), inOperator.Operands.ConvertAll(operand => Rewrite(operand, leaf)));
+			}
+			AggregateOperand aggregate = op as AggregateOperand;
+			if(!ReferenceEquals(aggregate, null) && aggregate.IsTopLevel)
+				return new AggregateOperand(null, Rewrite(aggregate.AggregatedExpression, leaf), aggregate.AggregateType, null);
+			return leaf(op);
 		}
 		/// <summary>
 		/// Rows marked deleted are skipped unless selectDeleted.

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 namespace DevExpress.Xpo.Helpers {
 	public static class GetRangeHelper {
 		/// <summary>
@@ -9,6 +10,16 @@ namespace DevExpress.Xpo.Helpers {
 			for(int i = 0; i < count; i++)
 				result[i] = list[start + i];
 			return result;
+		}
+		/// <summary>
+		/// The list in consecutive ranges whose lengths an IN list takes (XpoDefault.GetTerminalInSize).
+		/// </summary>
+		public static IEnumerable<ICollection> GetInChunks(IList list) {
+			for(int start = 0; start < list.Count; ) {
+				int count = XpoDefault.GetTerminalInSize(list.Count - start);
+				yield return GetRange(list, start, count);
+				start += count;
+			}
 		}
 	}
 }

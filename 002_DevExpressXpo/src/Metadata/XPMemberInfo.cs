@@ -1,5 +1,6 @@
 namespace DevExpress.Xpo.Metadata {
 	using System;
+	using System.Collections.Generic;
 	using System.Reflection;
 	using DevExpress.Xpo.Helpers;
 	/// <summary>
@@ -47,6 +48,7 @@ namespace DevExpress.Xpo.Metadata {
 		public XPClassInfo ReferenceType {
 			get { return XPClassInfo.IsPersistentClass(memberType) ? owner.Dictionary.GetClassInfo(memberType) : null; }
 		}
+		public bool IsPersistent { get { return ((ICollection<XPMemberInfo>)owner.PersistentProperties).Contains(this); } }
 		public bool IsDelayed { get { return GetAttributeInfo(typeof(DelayedAttribute)) != null; } }
 		public object GetValue(object theObject) {
 			if(member is FieldInfo) return ((FieldInfo)member).GetValue(theObject);
