@@ -2,6 +2,7 @@ namespace DevExpress.Xpo.DB {
 	using System;
 	using System.Collections.Generic;
 	using DevExpress.Data.Filtering;
+	using DevExpress.Xpo.Generators;
 	/// <summary>
 	/// A column of the table a statement names by its alias; read the way a property is read.
 	/// </summary>
@@ -30,10 +31,29 @@ namespace DevExpress.Xpo.DB {
 		public CriteriaOperatorCollection Operands = new CriteriaOperatorCollection();
 		public CriteriaOperator Condition;
 		/// <summary>
-		/// For each table the statements read, the columns they read from it.
+		/// For each table the statements read, the columns (as keys) that their operands, conditions,
+		/// sort and group properties name through the statement's alias.
 		/// </summary>
 		public static Dictionary<string, Dictionary<string, object>> GetTablesColumns(params BaseStatement[] statements) {
-			throw new NotImplementedException();
+			Dictionary<string, Dictionary<string, object>> result = new Dictionary<string, Dictionary<string, object>>();
+			foreach(BaseStatement statement in statements) {
+				Dictionary<string, object> columns;
+				if(!result.TryGetValue(statement.TableName, out columns)) result.Add(statement.TableName, columns = new Dictionary<string, object>());
+				List<CriteriaOperator> criteria = new List<CriteriaOperator>(statement.Operands) { statement.Condition };
+				SelectStatement select = statement as SelectStatement;
+				if(select != null) {
+					criteria.AddRange(select.GroupProperties);
+					criteria.Add(select.GroupCondition);
+					criteria.AddRange(select.SortProperties.ConvertAll(sort => sort.Property));
+				}
+				foreach(CriteriaOperator op in criteria)
+					StatementGenerator.Rewrite(op, leaf => {
+						QueryOperand column = leaf as QueryOperand;
+						if(!ReferenceEquals(column, null) && column.NodeAlias == statement.Alias) columns[column.ColumnName] = column.ColumnName;
+						return leaf;
+					});
+			}
+			return result;
 		}
 	}
 	public class SelectStatement : BaseStatement {
