@@ -1,6 +1,7 @@
 namespace DevExpress.Xpo {
 	using System;
 	using DevExpress.Xpo.DB;
+	using DevExpress.Xpo.DB.Helpers;
 	public static class XpoDefault {
 		/// <summary>
 		/// The data layer that sessions made without one use.
@@ -22,8 +23,18 @@ namespace DevExpress.Xpo {
 			}
 			return result;
 		}
+		/// <summary>
+		/// The store that the provider named by the XpoProvider part makes from the rest of the
+		/// string; SQL Server's provider is always registered.
+		/// </summary>
 		public static IDataStore GetConnectionProvider(string connectionString, AutoCreateOption autoCreateOption, out IDisposable[] objectsToDisposeOnDisconnect) {
-			throw new NotImplementedException();
+			MSSqlConnectionProvider.Register();
+			ConnectionStringParser parser = new ConnectionStringParser(connectionString);
+			string providerKey = parser.GetPartByName("XpoProvider");
+			DataStoreCreationFromStringDelegate createFromString = DataStoreBase.GetDataStoreProvider(providerKey);
+			if(createFromString == null) throw new ArgumentException("No store provider is registered under '" + providerKey + "'.", "connectionString");
+			parser.RemovePartByName("XpoProvider");
+			return createFromString(parser.GetConnectionString(), autoCreateOption, out objectsToDisposeOnDisconnect);
 		}
 	}
 }

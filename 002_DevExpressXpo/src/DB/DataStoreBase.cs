@@ -13,6 +13,16 @@ namespace DevExpress.Xpo.DB {
 				providers[providerKey] = createFromString;
 			}
 		}
+		/// <summary>
+		/// The delegate registered under the key; null when there is none.
+		/// </summary>
+		public static DataStoreCreationFromStringDelegate GetDataStoreProvider(string providerKey) {
+			lock(providers) {
+				DataStoreCreationFromStringDelegate result;
+				providers.TryGetValue(providerKey ?? String.Empty, out result);
+				return result;
+			}
+		}
 		public static void RegisterFactory(ProviderFactory factory) {
 			lock(factories) {
 				factories.Add(factory);
