@@ -25,6 +25,15 @@ namespace Tests {
 		public Item Parent;
 	}
 
+	public class Customer : XPObject {
+		public Customer(Session session) : base(session) { }
+		public string Name;
+	}
+
+	public class VipCustomer : Customer {
+		public VipCustomer(Session session) : base(session) { }
+	}
+
 	public class PersistenceTests {
 		static Session NewSession(IDataStore store) {
 			return new Session(new SimpleDataLayer(store));
@@ -51,6 +60,18 @@ namespace Tests {
 			} finally {
 				File.Delete(path);
 			}
+		}
+
+		[Fact]
+		public void ADerivedClassKeepsAnIdSpaceOfItsOwn() {
+			IDataStore store = new MemoryStore(AutoCreateOption.DatabaseAndSchema);
+			Session session = NewSession(store);
+			new Customer(session) { Name = "plain" }.Save();
+			new VipCustomer(session) { Name = "vip" }.Save();
+
+			Session other = NewSession(store);
+			Assert.Equal("plain", Assert.IsType<Customer>(other.GetObjectByKey(other.GetClassInfo(typeof(Customer)), 1)).Name);
+			Assert.Equal("vip", Assert.IsType<VipCustomer>(other.GetObjectByKey(other.GetClassInfo(typeof(VipCustomer)), 1)).Name);
 		}
 
 		[Fact]

@@ -18,6 +18,16 @@ namespace Tests {
 		public string Label { get { return Region + Amount; } set { } }
 	}
 
+	public class Supplier : XPObject {
+		public Supplier(Session session) : base(session) { }
+		public string Name;
+	}
+
+	public class Delivery : XPObject {
+		public Delivery(Session session) : base(session) { }
+		public Supplier Supplier;
+	}
+
 	public class ServerModeTests {
 		readonly Session session = new Session(new SimpleDataLayer(new MemoryStore(AutoCreateOption.DatabaseAndSchema)));
 		readonly XpoServerModeGridObjectDataSource source;
@@ -83,6 +93,22 @@ namespace Tests {
 			Assert.Null(source.FindKeyByValue(properties["Amount"], 7));
 			Assert.Equal(new object[] { "North", "South" }, source.GetUniqueColumnValues(properties["Region"], 0, false, false));
 			Assert.Equal(new object[] { "North", "South", "West" }, source.GetUniqueColumnValues(properties["Region"], 0, true, false));
+		}
+
+		[Fact]
+		public void ARowIsFoundInAListGroupedByAReferenceBeforeItsRowsAreRead() {
+			Supplier a = new Supplier(session) { Name = "A" }, b = new Supplier(session) { Name = "B" };
+			Delivery target = new Delivery(session) { Supplier = a };
+			foreach(Delivery delivery in new[] { new Delivery(session) { Supplier = b }, target, new Delivery(session) { Supplier = b } })
+				delivery.Save();
+			XpoServerModeGridObjectDataSource deliveries = new XpoServerModeGridObjectDataSource(session, session.GetClassInfo(typeof(Delivery)), null, "Oid;Supplier!");
+			List<ListChangedType> changes = new List<ListChangedType>();
+			deliveries.ListChanged += (sender, e) => changes.Add(e.ListChangedType);
+			PropertyDescriptor supplier = ((ITypedList)deliveries).GetItemProperties(null)["Supplier!"];
+			deliveries.ApplySort(new ListSortDescriptionCollection(new[] { new ListSortDescription(supplier, ListSortDirection.Ascending) }), 1, null, null);
+			int index = deliveries.GetRowIndexByKey(target.Oid);
+			Assert.Equal(target.Oid, deliveries.GetRowKey(index));
+			Assert.Empty(changes);
 		}
 
 		[Fact]

@@ -283,6 +283,11 @@ namespace DevExpress.Xpo.Helpers {
                 if(this.GroupCount == 0) {
                     gi = this.TopGroup;
                 } else {
+                    // A selected group value is a key; as in Fill, it is replaced by the referenced object.
+                    for(int i = 0; i < this.GroupCount; i++) {
+                        if(this.SortInfo[i].SubstituteKeyWithObjectClassInfo != null)
+                            ((object[])data[0])[i] = this.Session.GetObjectByKey(this.SortInfo[i].SubstituteKeyWithObjectClassInfo, ((object[])data[0])[i]);
+                    }
                     // The found row's group values lead to the group that must contain the key.
                     gi = GetGroupByGroupValues((object[])data[0]);
                     if(gi == null) {

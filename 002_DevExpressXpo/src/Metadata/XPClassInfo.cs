@@ -36,17 +36,10 @@ namespace DevExpress.Xpo.Metadata {
 			}
 		}
 		/// <summary>
-		/// The topmost persistent class of the hierarchy: classes sharing it share one id space in
-		/// the cache.
+		/// The class whose id space the key is numbered in: every class has a table and a key
+		/// numbering of its own.
 		/// </summary>
-		public XPClassInfo IdClass {
-			get {
-				Type root = classType;
-				while(root.BaseType != null && IsPersistentClass(root.BaseType))
-					root = root.BaseType;
-				return dictionary.GetClassInfo(root);
-			}
-		}
+		public XPClassInfo IdClass { get { return this; } }
 		/// <summary>
 		/// The stored members, key first.
 		/// </summary>
