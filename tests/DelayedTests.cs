@@ -77,6 +77,16 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void AFieldDelayedMemberChangedAfterTheFirstSaveIsSavedByEndEdit() {
+			MemoryStore store = new MemoryStore(AutoCreateOption.DatabaseAndSchema);
+			Document document = new Document(NewSession(store)) { Body = "body" };
+			document.Save();
+			document.Body = "changed";
+			((System.ComponentModel.IEditableObject)document).EndEdit();
+			Assert.Equal("changed", Reload(store, document).Body);
+		}
+
+		[Fact]
 		public void ADelayedMemberNamingAMissingFieldThrowsWhenItLoads() {
 			MemoryStore store = new MemoryStore(AutoCreateOption.DatabaseAndSchema);
 			MisnamedDocument document = new MisnamedDocument(NewSession(store)) { Body = "body" };

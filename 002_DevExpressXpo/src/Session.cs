@@ -170,6 +170,8 @@ namespace DevExpress.Xpo {
 				if(insert.IdentityColumn != null)
 					key.SetValue(theObject, FromStoreValue(key, result.Identities[0]));
 				Cache.loadedObjects.Add(theObject, classInfo.GetId(theObject));
+				foreach(XPMemberInfo member in classInfo.PersistentProperties)
+					if(member.IsDelayed) XPDelayedProperty.SetOwner(this, theObject, member);
 			} else {
 				Layer.ModifyData(StatementGenerator.Update(classInfo, this, theObject));
 			}

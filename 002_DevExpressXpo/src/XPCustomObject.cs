@@ -69,6 +69,19 @@ namespace DevExpress.Xpo {
 			container.session = session;
 		}
 		/// <summary>
+		/// A named field's container made with a new object, not by a row's load, gets its owner
+		/// once the object is saved, and keeps its value. A missing field is left to fail on load.
+		/// </summary>
+		internal static void SetOwner(Session session, object theObject, XPMemberInfo mi) {
+			string fieldName = ((DelayedAttribute)mi.GetAttributeInfo(typeof(DelayedAttribute))).FieldName;
+			XPMemberInfo field = string.IsNullOrEmpty(fieldName) ? null : mi.Owner.GetMember(fieldName);
+			XPDelayedProperty container = field == null ? null : field.GetValue(theObject) as XPDelayedProperty;
+			if(container == null || container.owner != null) return;
+			container.property = mi;
+			container.owner = theObject;
+			container.session = session;
+		}
+		/// <summary>
 		/// A delayed member whose value has not been read from the store.
 		/// </summary>
 		internal static bool IsUnloaded(object theObject, XPMemberInfo mi) {
