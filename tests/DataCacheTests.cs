@@ -7,6 +7,11 @@ using DevExpress.Xpo.DB;
 using Xunit;
 
 namespace Tests {
+	public class Blob : XPObject {
+		public Blob(Session session) : base(session) { }
+		public byte[] Data;
+	}
+
 	public class DataCacheTests {
 		/// <summary>
 		/// Counts the selects that reach the store.
@@ -59,6 +64,17 @@ namespace Tests {
 			Add(new SimpleDataLayer(new DataCacheNode(root)), "second");
 			Assert.Equal(new[] { "first", "second" }, Names(current));
 			Assert.Equal(new[] { "first" }, Names(patient));
+		}
+
+		[Fact]
+		public void SelectsByDifferentBytesAreCachedApart() {
+			Session session = new Session(new SimpleDataLayer(new DataCacheNode(new DataCacheRoot(store)) { MaxCacheLatency = TimeSpan.FromHours(1) }));
+			Blob[] blobs = { new Blob(session) { Data = new byte[] { 1, 2, 3 } }, new Blob(session) { Data = new byte[] { 9, 9, 9 } } };
+			foreach(Blob blob in blobs)
+				blob.Save();
+			// The stand-in evaluator matches an array by reference, so each select names the saved one.
+			foreach(Blob blob in blobs)
+				Assert.Same(blob, session.FindObject(typeof(Blob), new BinaryOperator("Data", blob.Data)));
 		}
 
 		[Fact]

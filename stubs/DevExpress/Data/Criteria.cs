@@ -92,12 +92,13 @@ namespace DevExpress.Data.Filtering {
 		public override string ToString() { return ValueToString(Value); }
 		/// <summary>
 		/// Literals read back as the same type: 'text' with doubled quotes, 5, 5L, 5.5, 5.5m, True,
-		/// {guid}, #date#, null.
+		/// {guid}, #date#, null. Bytes show as their hex text, '01-0A'.
 		/// </summary>
 		public static string ValueToString(object value) {
 			if(value == null || value is DBNull) return "null";
 			if(value is string || value is char) return "'" + value.ToString().Replace("'", "''") + "'";
 			if(value is bool) return (bool)value ? "True" : "False";
+			if(value is byte[]) return "'" + BitConverter.ToString((byte[])value) + "'";
 			if(value is Guid) return "{" + value.ToString() + "}";
 			if(value is DateTime) return "#" + ((DateTime)value).ToString("o", CultureInfo.InvariantCulture) + "#";
 			if(value is Enum) value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
