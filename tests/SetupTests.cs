@@ -166,20 +166,24 @@ namespace Tests {
 		public void DeletingACommandAsksFirstAndSaveAndReturnPurgesIt() {
 			Session session = new Session(XpoDefault.DataLayer);
 			buttons first = (buttons)session.FindObject(typeof(buttons), null);
+			new commands(session) { ip = "localhost", port = 23, command = "ON", button = first }.Save();
 			new commands(session) { ip = "localhost", port = 23, command = "OFF", button = first }.Save();
 			Setup setup = Open();
 			Click(setup, "Button1");
-			Assert.Single(Commands(setup).Rows.Cast<DataGridViewRow>());
+			Assert.Equal(2, Commands(setup).Rows.Count);
 			Answer(DialogResult.No);
 			Click(setup, "DelCommandBtn");
-			Assert.Single(Commands(setup).Rows.Cast<DataGridViewRow>());
-			commands command = (commands)((buttons)Records(setup).Current).ButtonsCommands[0];
+			Assert.Equal(2, Commands(setup).Rows.Count);
+			// The command selected in the grid goes, not the first one.
+			Commands(setup).CurrentCell = Commands(setup).Rows[1].Cells[0];
+			commands command = (commands)((buttons)Records(setup).Current).ButtonsCommands[1];
+			Assert.Equal("OFF", command.command);
 			Answer(DialogResult.Yes);
 			Click(setup, "DelCommandBtn");
 			Assert.True(command.IsDeleted);
-			Assert.Empty(Commands(setup).Rows.Cast<DataGridViewRow>());
+			Assert.Equal("ON", Assert.Single(Commands(setup).Rows.Cast<DataGridViewRow>()).Cells["command"].Value);
 			Click(setup, "SaveAllButton");
-			Assert.Empty(Stored(typeof(commands)));
+			Assert.Equal("ON", ((commands)Assert.Single(Stored(typeof(commands)).Cast<object>())).command);
 			Assert.True(setup.IsDisposed);
 		}
 

@@ -122,6 +122,7 @@ namespace BiziSuite_LE.Forms
                 // same collection. The original position is therefore restored after the loop.
                 manager.Position = i;
                 buttons current = (buttons) manager.Current;
+                Font previous = allButtons[i].Font;
                 if (current.Visible)
                 {
                     allButtons[i].Text = current.Text;
@@ -159,6 +160,12 @@ namespace BiziSuite_LE.Forms
                     allButtons[i].ForeColor = Color.Red;
                     allButtons[i].Font = new Font("Arial", 24f, FontStyle.Bold);
                 }
+                // A font made by an earlier refresh is disposed once replaced; the one the button
+                // takes from its group stays.
+                if (previous != allButtons[i].Font && previous != allButtons[i].Parent.Font)
+                {
+                    previous.Dispose();
+                }
             }
             manager.Position = position;
         }
@@ -179,11 +186,9 @@ namespace BiziSuite_LE.Forms
         {
             if (MessageBox.Show("Are you sure?", "Delete Command", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
             {
-                BindingManagerBase buttonManager = this.BindingContext[this.xpCollection1];
-                buttons currentButton = (buttons) buttonManager.Current;
-                // The command grid is bound through DataMember "ButtonsCommands", so this list's
-                // Current is the command row selected under the current button.
-                BindingManagerBase commandManager = this.BindingContext[currentButton.ButtonsCommands];
+                // The command grid is bound through DataMember "ButtonsCommands", so that member's
+                // manager holds the command row selected under the current button.
+                BindingManagerBase commandManager = this.BindingContext[this.xpCollection1, "ButtonsCommands"];
                 commands currentCommand = (commands) commandManager.Current;
                 // Delete only marks the command. PurgeDeletedObjects on save removes marked
                 // objects from the session.

@@ -15,11 +15,10 @@ namespace DevExpress.XtraGrid {
 	}
 
 	/// <summary>
-	/// Follows the current record of DataSource and shows that record's DataMember list with the
-	/// main view's visible columns; the rows are selected through BindingContext[thatList].
+	/// Shows DataSource's DataMember list with the main view's visible columns, as BindingContext[DataSource,
+	/// DataMember] gives it: the list of DataSource's current record, whose rows that manager selects.
 	/// </summary>
 	public class GridControl : Panel, ISupportInitialize {
-		BindingManagerBase records;
 		public GridControl() {
 			Grid.Dock = DockStyle.Fill;
 			Grid.AutoGenerateColumns = false;
@@ -35,9 +34,9 @@ namespace DevExpress.XtraGrid {
 		public List<BaseView> ViewCollection { get; } = new List<BaseView>();
 		public ControlNavigator EmbeddedNavigator { get; } = new ControlNavigator();
 		/// <summary>
-		/// The list shown: DataMember's value on the current record.
+		/// The manager of the rows shown, or null before the grid is bound.
 		/// </summary>
-		internal object List { get { return Grid.DataSource; } }
+		internal BindingManagerBase Rows { get { return Grid.DataSource == null ? null : BindingContext[DataSource, DataMember]; } }
 		public void BeginInit() { }
 		public void EndInit() {
 			Bind();
@@ -47,24 +46,11 @@ namespace DevExpress.XtraGrid {
 			Bind();
 		}
 		void Bind() {
-			if(DataSource == null || BindingContext == null || records == BindingContext[DataSource]) return;
-			if(records != null) records.CurrentChanged -= ShowCurrentList;
-			records = BindingContext[DataSource];
-			records.CurrentChanged += ShowCurrentList;
-			ShowCurrentList(records, EventArgs.Empty);
-		}
-		void ShowCurrentList(object sender, EventArgs e) {
-			object list = null;
-			if(records.Position >= 0) {
-				PropertyDescriptor member = records.GetItemProperties()[DataMember];
-				list = member == null ? null : member.GetValue(records.Current);
-			}
-			if(list == Grid.DataSource) return;
-			// The rows go before the columns they use.
-			Grid.DataSource = null;
-			Grid.Columns.Clear();
-			if(list == null || !(MainView is GridView)) return;
-			PropertyDescriptorCollection properties = ListBindingHelper.GetListItemProperties(list);
+			if(DataSource == null || BindingContext == null || Grid.DataSource != null || !(MainView is GridView)) return;
+			// A cell still being edited is written to its row before the record moves and the rows change;
+			// this handler comes before the one of BindingContext[DataSource, DataMember].
+			BindingContext[DataSource].PositionChanged += (sender, e) => Grid.EndEdit();
+			PropertyDescriptorCollection properties = BindingContext[DataSource, DataMember].GetItemProperties();
 			foreach(GridColumn column in ((GridView)MainView).Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex)) {
 				PropertyDescriptor property = properties[column.FieldName];
 				DataGridViewColumn cell = property != null && property.PropertyType == typeof(bool) ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
@@ -74,7 +60,8 @@ namespace DevExpress.XtraGrid {
 				cell.Width = column.Width;
 				Grid.Columns.Add(cell);
 			}
-			Grid.DataSource = list;
+			Grid.DataMember = DataMember;
+			Grid.DataSource = DataSource;
 		}
 	}
 }
@@ -115,7 +102,7 @@ namespace DevExpress.XtraGrid.Views.Grid {
 		public List<GridColumn> Columns { get; } = new List<GridColumn>();
 		public GridOptionsCustomization OptionsCustomization { get; } = new GridOptionsCustomization();
 		public GridOptionsView OptionsView { get; } = new GridOptionsView();
-		BindingManagerBase Rows { get { return GridControl.List == null ? null : GridControl.BindingContext[GridControl.List]; } }
+		BindingManagerBase Rows { get { return GridControl.Rows; } }
 		/// <summary>
 		/// Adds a new object to the shown list and makes it the current row.
 		/// </summary>
