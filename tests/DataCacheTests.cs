@@ -14,15 +14,22 @@ namespace Tests {
 
 	public class DataCacheTests {
 		/// <summary>
-		/// Counts the selects that reach the store.
+		/// Counts the selects that reach the store, and runs BeforeSelect, once, before the next one.
 		/// </summary>
-		class CountingStore : IDataStore {
+		internal class CountingStore : IDataStore {
 			readonly IDataStore store;
 			public int Selects;
+			public Action BeforeSelect;
 			public CountingStore(IDataStore store) { this.store = store; }
 			public AutoCreateOption AutoCreateOption { get { return store.AutoCreateOption; } }
 			public UpdateSchemaResult UpdateSchema(bool dontCreateIfFirstTableNotExist, params DBTable[] tables) { return store.UpdateSchema(dontCreateIfFirstTableNotExist, tables); }
-			public SelectedData SelectData(params SelectStatement[] selects) { Selects++; return store.SelectData(selects); }
+			public SelectedData SelectData(params SelectStatement[] selects) {
+				Action before = BeforeSelect;
+				BeforeSelect = null;
+				if(before != null) before();
+				Selects++;
+				return store.SelectData(selects);
+			}
 			public ModificationResult ModifyData(params ModificationStatement[] dmlStatements) { return store.ModifyData(dmlStatements); }
 		}
 

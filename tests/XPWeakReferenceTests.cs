@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using DataStore;
 using DevExpress.Xpo;
 using DevExpress.Xpo.DB;
@@ -39,6 +40,47 @@ namespace Tests {
 			Assert.Equal(saved.Oid, ((XPObjectType)manager.AllTypes[itemClass]).Oid);
 			Assert.Same(itemClass, manager.GetObjectType(saved.Oid).TypeClassInfo);
 			Assert.Throws<TypeNotFoundException>(() => manager.GetObjectType(saved.Oid + 100));
+		}
+
+		/// <summary>
+		/// Runs the call on a thread of its own, and returns once the call has ended or waits.
+		/// </summary>
+		static Thread Start(Action call) {
+			Thread thread = new Thread(() => call());
+			thread.Start();
+			DateTime limit = DateTime.Now.AddSeconds(5);
+			while((thread.ThreadState & (ThreadState.WaitSleepJoin | ThreadState.Stopped)) == 0 && DateTime.Now < limit) Thread.Sleep(10);
+			return thread;
+		}
+
+		[Fact]
+		public void ThreadsThatAskTheTypesManagerAtOnceGetTheWholeRegistryAndOneRecordAClass() {
+			MemoryStore store = new MemoryStore(AutoCreateOption.DatabaseAndSchema);
+			Session session = new Session(new SimpleDataLayer(store));
+			session.GetObjectType(new Item(session));
+			DataCacheTests.CountingStore counting = new DataCacheTests.CountingStore(store);
+			Session other = new Session(new SimpleDataLayer(counting));
+			XPObjectTypesManager manager = new XPObjectTypesManager(other);
+			XPClassInfo itemClass = other.GetClassInfo(typeof(Item));
+			bool registered = false;
+			Thread thread = null;
+			// The registry's own select: the other thread asks while this one fills the registry.
+			counting.BeforeSelect = () => thread = Start(() => registered = manager.AllTypes.Contains(itemClass));
+			manager.EnsureIsTypedObjectValid();
+			thread.Join();
+			Assert.True(registered);
+
+			// Both threads miss a class that has no record yet; the one that waited gets the record made.
+			XPClassInfo customerClass = other.GetClassInfo(typeof(Customer));
+			XPObjectType waited = null;
+			Exception error = null;
+			counting.BeforeSelect = () => thread = Start(() => {
+				try { waited = manager.GetObjectType(customerClass); } catch(Exception e) { error = e; }
+			});
+			XPObjectType made = manager.GetObjectType(customerClass);
+			thread.Join();
+			Assert.Null(error);
+			Assert.Same(made, waited);
 		}
 
 		[Fact]

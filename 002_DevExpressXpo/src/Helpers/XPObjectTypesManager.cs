@@ -10,14 +10,16 @@ namespace DevExpress.Xpo.Helpers {
 		Session managedSession;
 		Hashtable loadedTypes;
 		Hashtable loadedTypesId;
+		// Set once the registry is filled; until then a caller waits for the lock.
+		volatile bool allTypesLoaded;
 		public XPObjectTypesManager(Session session) {
 			this.managedSession = session;
 		}
 		private Hashtable GetAllTypes() {
-			if (loadedTypes != null) {
+			if (allTypesLoaded) {
 				return loadedTypes;
 			} else {
-				// Double-checked lock: the outer null test skips locking once the registry exists,
+				// Double-checked lock: the outer test skips locking once the registry is filled,
 				// and the inner test stops a second thread from rebuilding it.
 				lock (this) {
 					if (loadedTypes == null) {
@@ -32,6 +34,7 @@ namespace DevExpress.Xpo.Helpers {
 							ICollection objectTypes = managedSession.GetObjects(typeCi, null, null, 0, true, false);
 							FillLoadedTypes(objectTypes);
 						} catch (SchemaCorrectionNeededException) { }
+						allTypesLoaded = true;
 					}
 					return loadedTypes;
 				}
@@ -114,7 +117,8 @@ namespace DevExpress.Xpo.Helpers {
 						}
 						managedSession.Cache.loadedObjects.Add(type, type.Oid);
 					}
-					loadedTypes.Add(objectType, type);
+					// A thread that missed the class while another registered it finds that record and sets it again.
+					loadedTypes[objectType] = type;
 				}
 			}
 			return type;
