@@ -47,9 +47,12 @@ namespace DevExpress.XtraGrid {
 		}
 		void Bind() {
 			if(DataSource == null || BindingContext == null || Grid.DataSource != null || !(MainView is GridView)) return;
-			// A cell still being edited is written to its row before the record moves and the rows change;
+			// The row being edited, with its cell, is ended before the record moves and the rows change;
 			// this handler comes before the one of BindingContext[DataSource, DataMember].
-			BindingContext[DataSource].PositionChanged += (sender, e) => Grid.EndEdit();
+			BindingContext[DataSource].PositionChanged += (sender, e) => {
+				Grid.EndEdit();
+				Rows.EndCurrentEdit();
+			};
 			PropertyDescriptorCollection properties = BindingContext[DataSource, DataMember].GetItemProperties();
 			foreach(GridColumn column in ((GridView)MainView).Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex)) {
 				PropertyDescriptor property = properties[column.FieldName];
