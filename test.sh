@@ -8,7 +8,8 @@ packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages:
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 log=$(mktemp)
 # The display's socket may appear a moment after xvfb-run starts the command: wait for it first.
-xvfb-run -a bash -c 'for i in $(seq 100); do [ -e "/tmp/.X11-unix/X${DISPLAY#:}" ] && break; sleep 0.1; done; exec mono "$@"' \
+# -noreset: Xvfb resets when its last client leaves, and a connection made during the reset fails.
+xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" bash -c 'for i in $(seq 100); do [ -e "/tmp/.X11-unix/X${DISPLAY#:}" ] && break; sleep 0.1; done; exec mono "$@"' \
 	wait "$runner" tests/bin/Debug/net48/Tests.dll -noappdomain 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}
 summary=$(grep -E 'Total: [0-9]+' "$log" | tail -n 1)
