@@ -72,7 +72,7 @@ namespace DevExpress.Xpo.DB.Helpers {
 			return root;
 		}
 		public static ICacheToCacheCommunicationCore CreateSqlDependencyCacheRoot(MSSqlConnectionProvider nonCachedProvider, out IDisposable[] objectsToDisposeOnDisconnect) {
-			return CreateSqlDependencyCacheRoot(nonCachedProvider, (SqlConnection)nonCachedProvider.Connection, (ISqlGeneratorFormatter)nonCachedProvider, out objectsToDisposeOnDisconnect);
+			return CreateSqlDependencyCacheRoot(nonCachedProvider, (SqlConnection)nonCachedProvider.Connection, nonCachedProvider, out objectsToDisposeOnDisconnect);
 		}
 		/// <summary>
 		/// The returned disposables list the provider's objects first, then the cache root.
@@ -167,13 +167,13 @@ namespace DevExpress.Xpo.DB.Helpers {
 						st.Alias = alias;
 						st.TableName = tableName;
 						foreach (string column in info.TrackedColumns.Keys) {
-							((BaseStatement)st).Operands.Add(new QueryOperand(column, alias));
+							st.Operands.Add(new QueryOperand(column, alias));
 						}
 						SelectSqlGenerator gen = new SelectSqlGenerator(SqlFormatter);
-						DevExpress.Xpo.DB.Query aqg = ((BaseSqlGeneratorWithParameters)gen).GenerateSql(st);
+						DevExpress.Xpo.DB.Query query = gen.GenerateSql(st);
 						SqlCommand cmd = Connection.CreateCommand();
 						try {
-							cmd.CommandText = aqg.Sql;
+							cmd.CommandText = query.Sql;
 							// The dependency must be bound to the command before it executes, or
 							// the query registers no notification.
 							info.Dependency = new SqlDependency(cmd);
