@@ -107,9 +107,9 @@ namespace DevExpress.Xpo {
 						cont.isLoaded = true;
 						continue;
 					}
-					object ei = session.GetLoadedObjectByKey(type, id);
-					if(ei != null) {
-						cont._value = ei;
+					object loadedObject = session.GetLoadedObjectByKey(type, id);
+					if(loadedObject != null) {
+						cont._value = loadedObject;
 						cont.isLoaded = true;
 					}else{
 						// The hashtable keeps each key once, so owners sharing a target ask for it
@@ -120,16 +120,16 @@ namespace DevExpress.Xpo {
 				}
 			}
 			if(containers.Count == 0) return;
-			IList al = new ArrayList(ids.Keys);
+			IList keys = new ArrayList(ids.Keys);
 			List<ObjectsQuery> queries = new List<ObjectsQuery>();
-			for(int i = 0; i < al.Count;) {
+			for(int i = 0; i < keys.Count;) {
 				// Splits the key list into chunks sized by XpoDefault so each IN list stays within
 				// the allowed size.
-				int currentIteration = XpoDefault.GetTerminalInSize(al.Count - i);
-				queries.Add(new ObjectsQuery(type, new InOperator(type.KeyProperty.Name, GetRangeHelper.GetRange(al, i, currentIteration)), null, 0, null, false));
-				i += currentIteration;
+				int chunkSize = XpoDefault.GetTerminalInSize(keys.Count - i);
+				queries.Add(new ObjectsQuery(type, new InOperator(type.KeyProperty.Name, GetRangeHelper.GetRange(keys, i, chunkSize)), null, 0, null, false));
+				i += chunkSize;
 			}
-			ICollection[] objf = session.GetObjects(queries.ToArray());
+			ICollection[] loadedObjects = session.GetObjects(queries.ToArray());
 			foreach(XPDelayedProperty cont in containers) {
 				// The loaded objects are now in the session, so each stored key is swapped for its
 				// object.
@@ -138,7 +138,7 @@ namespace DevExpress.Xpo {
 			}
 			// Holds the query results until here, since a weak cache could drop them before the
 			// lookups above.
-			GC.KeepAlive(objf);
+			GC.KeepAlive(loadedObjects);
 		}
 		internal static void PreFetchGenericProps(Session session, IEnumerable objects, XPMemberInfo property) {
 			ArrayList containers = new ArrayList();
@@ -151,8 +151,8 @@ namespace DevExpress.Xpo {
 			if(containers.Count == 0) return;
 			// Loads the property in one call for all owners still unloaded; the result maps owner
 			// to value.
-			IDictionary objf = session.LoadDelayedProperties(containers, property);
-			foreach(DictionaryEntry entry in objf) {
+			IDictionary loadedValues = session.LoadDelayedProperties(containers, property);
+			foreach(DictionaryEntry entry in loadedValues) {
 				XPDelayedProperty cont = GetDelayedPropertyContainer(entry.Key, property);
 				cont._value = entry.Value;
 				cont.isLoaded = true;
@@ -191,8 +191,7 @@ namespace DevExpress.Xpo {
 					if(GetGroupName(curProp) != groupName) continue;
 					XPDelayedProperty container = GetDelayedPropertyContainer(owner, curProp);
 					if(container.IsLoaded) continue;
-					XPMemberInfo[] properti = { curProp };
-					props.Add(new MemberInfoCollection(theClass, properti));
+					props.Add(new MemberInfoCollection(theClass, curProp));
 					properties.Add(container);
 				}
 			}
@@ -399,9 +398,7 @@ namespace DevExpress.Xpo {
 				} else {
 					throw new ArgumentException();
 				}
-			object ser1 = new OperandProperty(typeCodeString);
-			object ser2 = new OperandValue(value);
-			return ser1.ToString() + ser2.ToString();
+			return new OperandProperty(typeCodeString).ToString() + new OperandValue(value).ToString();
 		}
 		static object SimpleStringToKey(string typeCodeString, string value) {
 			if(typeCodeString == "Guid") {
