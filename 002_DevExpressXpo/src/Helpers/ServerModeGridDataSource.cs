@@ -173,11 +173,11 @@ namespace DevExpress.Xpo.Helpers {
                             groupData.Add(data[i]);
                         }
                     }
-                    ExpressionEvaluatorCore cr = new ExpressionEvaluatorCore(true);
+                    ExpressionEvaluatorCore evaluator = new ExpressionEvaluatorCore(true);
                     CriteriaOperator op = BuildAggregateEvaluationExpression(si, aggregateIndexes);
                     object aggregatedValue;
                     try {
-                        aggregatedValue = cr.Evaluate(new EvaluatorContext(new AggregateEvaluatorContextDescriptor(), groupData), op);
+                        aggregatedValue = evaluator.Evaluate(new EvaluatorContext(new AggregateEvaluatorContextDescriptor(), groupData), op);
                     } catch(Exception e) {
                         // A failed evaluation stores the exception text as the summary value
                         // instead of stopping the load.

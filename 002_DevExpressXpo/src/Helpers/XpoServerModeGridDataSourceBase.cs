@@ -175,7 +175,7 @@ namespace DevExpress.Xpo.Helpers {
 			// A search on the key column itself needs no query; the value is converted to its
 			// persistent form and returned as the key.
 			if(!ReferenceEquals(property, null) && property.PropertyName == ClassInfo.KeyProperty.Name)
-				return ((IPersistentValueExtractor)Session).ExtractPersistentValue(value);
+				return Session.ExtractPersistentValue(value);
 			return FindKeyByCriteria(op == new OperandValue(value));
 		}
 		public object FindKeyByBeginWith(PropertyDescriptor column, string value) {
@@ -330,17 +330,16 @@ namespace DevExpress.Xpo.Helpers {
 			// day once.
 			if(roundDataTime && ((IList)selected[0])[0] is DateTime) {
 				last = null;
-				foreach(IList ie in selected) {
-					Nullable<DateTime> current = ie[0] as Nullable<DateTime>;
+				foreach(IList row in selected) {
+					Nullable<DateTime> current = row[0] as Nullable<DateTime>;
 					if(current.HasValue && current.Value.Date != last) {
 						last = current.Value.Date;
 						ret.Add(last);
 					}
 				}
 			} else {
-				foreach(IList ie in selected) {
-					object value = ie[0];
-					ret.Add(value);
+				foreach(IList row in selected) {
+					ret.Add(row[0]);
 				}
 			}
 			return ret.ToArray();
